@@ -18,7 +18,7 @@ namespace UiPath.Cognitive.Text.Translate {
     public static class GoogleTranslateService {
         private const string RequestFormat = "text";
 
-        public static async Task<string> Translate(string key, string text, string sourceLanguage, string targetLanguage, CancellationToken cancellationToken)            {
+        public static async Task<string> Translate(string key, string text, string sourceLanguage, string targetLanguage, CancellationToken cancellationToken, string baseServiceUrl = null)            {
             try {
                 var request = new Request {
                     Q = text,
@@ -27,7 +27,7 @@ namespace UiPath.Cognitive.Text.Translate {
                 };
                 // The service result carries the parsed body, the raw body and any parsed error,
                 // so a failed call can still be reported here.
-                var result = await GoogleRestService.GetService(GoogleServiceType.Translate, key).Execute<Request, Response>(request, cancellationToken);
+                var result = await GoogleRestService.GetService(GoogleServiceType.Translate, key, baseServiceUrl).Execute<Request, Response>(request, cancellationToken);
                 if (result.Response != null && result.Response.Data != null) {
                     return ComputeTranslation(result.Response.Data.Translations);
                 }
