@@ -70,6 +70,11 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
                     _engineResult.Entities = response.Response.Entities.Select(entity => new GoogleTopic()
                     {
                         Mentions = entity.Mentions.Select(mention => mention.Text.Content),
+                        Metadata = entity.Metadata == null ? null : new Dictionary<string, string>
+                        {
+                            ["mid"] = entity.Metadata.Mid,
+                            ["wikipedia_url"] = entity.Metadata.Wikipedia_url
+                        }.Where(value => value.Value != null).ToDictionary(value => value.Key, value => value.Value),
                         Name = entity.Name,
                         Salience = entity.Salience,
                         TopicType = entity.Type
