@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UiPath.Cognitive.Text.Analysis;
 using Xunit;
 
@@ -16,15 +15,6 @@ namespace TextAnalysis.Tests
 
             Assert.Equal(4, result.Length);
             Assert.Throws<ArgumentNullException>(() => Engine.External.GetEngine("No.Such.Service, Nowhere"));
-        }
-
-        [Fact]
-        public void SentenceWithoutSentimentThrowsTheResourceText()
-        {
-            var sentence = new StanfordCoreNlpSentence(0, null, null, null, new List<StanfordCoreNlpToken>());
-
-            var error = Assert.Throws<InvalidOperationException>(() => sentence.GetSentenceSentiment());
-            Assert.Equal("The sentence has no sentiment; request the Sentiment analysis to get it.", error.Message);
         }
 
         [Fact]

@@ -14,6 +14,8 @@ public static class Program
         var app = WebApplication.CreateBuilder(args).Build();
         GoogleRoutes.Map(app);
         MicrosoftRoutes.Map(app);
+        WatsonRoutes.Map(app);
+        CoreNlpRoute.Map(app);
         return app;
     }
 

@@ -80,10 +80,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
 
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add(HttpParamOutputMode, HttpParamValueOutputMode);
-            // This value is URL-encoded here, and FormUrlEncodedContent encodes every value again.
-            // The service therefore receives the text encoded twice, for example a space becomes
-            // "+" and then "%2B".
-            parameters.Add(HttpParamText, WebUtility.UrlEncode(text));
+            parameters.Add(HttpParamText, text);
             parameters.Add(HttpParamExtract, string.Join(",", features.ToArray()));
             // The API key travels as a form field in the POST body, not in the URL.
             parameters.Add(HttpParamKey, options.Key);
