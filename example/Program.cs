@@ -24,15 +24,25 @@ namespace Example
                 return 2;
             }
 
-            var settings = args.Skip(positional).Select(arg => arg.Split(new[] { '=' }, 2)).ToDictionary(pair => pair[0], pair => pair.Length > 1 ? pair[1] : string.Empty);
+            var options = new Options();
+            string serviceClass = null;
+            foreach (var setting in args.Skip(positional).Select(arg => arg.Split(new[] { '=' }, 2)))
+            {
+                if (setting[0] == "Class")
+                {
+                    serviceClass = setting[1];
+                }
+                else
+                {
+                    typeof(Options).GetProperty(setting[0]).SetValue(options, setting[1]);
+                }
+            }
 
             if (translate)
             {
-                settings.TryGetValue(nameof(Options.Key), out var key);
-                settings.TryGetValue(nameof(Options.BaseServiceUrl), out var baseServiceUrl);
                 try
                 {
-                    Console.WriteLine(await GoogleTranslateService.Translate(key, args[3], args[1], args[2], CancellationToken.None, baseServiceUrl));
+                    Console.WriteLine(await GoogleTranslateService.Translate(options.Key, args[3], args[1], args[2], CancellationToken.None, options.BaseServiceUrl));
                 }
                 catch (Exception e)
                 {
@@ -43,17 +53,10 @@ namespace Example
             }
 
             var engine = (Engine)Enum.Parse(typeof(Engine), args[0]);
-            var options = new Options();
             var typesEnum = typeof(Engine).Assembly.GetType(typeof(Engine).Namespace + "." + engine + "AnalysisTypes");
             if (typesEnum != null)
             {
                 options.AnalysisType = (Enum)Enum.Parse(typesEnum, args[1]);
-            }
-
-            settings.TryGetValue("Class", out var serviceClass);
-            foreach (var setting in settings.Where(setting => setting.Key != "Class"))
-            {
-                typeof(Options).GetProperty(setting.Key).SetValue(options, setting.Value);
             }
 
             var result = TextServiceProvider.GetEngine(engine, serviceClass).Analyze(args[2], options);

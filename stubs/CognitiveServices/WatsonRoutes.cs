@@ -55,6 +55,7 @@ public static class WatsonRoutes
             }
 
             var names = features.Split(',');
+            var sentences = TextRules.Sentences(text);
             var entities = TextRules.Entities(text);
             var keywords = TextRules.Keywords(text);
             var reply = new Dictionary<string, object>
@@ -77,14 +78,14 @@ public static class WatsonRoutes
                         reply["concepts"] = entities.Select(entity => new { text = entity.Name, relevance = entity.Salience, dbpedia_resource = "http://dbpedia.org/resource/" + entity.Name.Replace(' ', '_') });
                         break;
                     case "entities":
-                        reply["entities"] = entities.Select(entity => WithTone(request, name, text, new Dictionary<string, object>
+                        reply["entities"] = entities.Select(entity => WithTone(request, name, sentences, new Dictionary<string, object>
                         {
                             ["type"] = "Entity", ["text"] = entity.Name, ["relevance"] = entity.Salience, ["count"] = entity.Offsets.Count,
                             ["disambiguation"] = new { name = entity.Name, subtype = Array.Empty<string>() }
                         }));
                         break;
                     case "keywords":
-                        reply["keywords"] = keywords.Select(keyword => WithTone(request, name, text, new Dictionary<string, object> { ["text"] = keyword.Text, ["relevance"] = keyword.Relevance }));
+                        reply["keywords"] = keywords.Select(keyword => WithTone(request, name, sentences, new Dictionary<string, object> { ["text"] = keyword.Text, ["relevance"] = keyword.Relevance }));
                         break;
                 }
             }
@@ -103,9 +104,9 @@ public static class WatsonRoutes
     /// Adds the sentiment and emotion of the first sentence holding the item's text when the
     /// request asks for them (feature.sentiment, feature.emotion).
     /// </summary>
-    private static Dictionary<string, object> WithTone(HttpRequest request, string feature, string text, Dictionary<string, object> item)
+    private static Dictionary<string, object> WithTone(HttpRequest request, string feature, List<Sentence> sentences, Dictionary<string, object> item)
     {
-        var sentence = TextRules.Sentences(text).FirstOrDefault(candidate => candidate.Content.Contains((string)item["text"], StringComparison.OrdinalIgnoreCase));
+        var sentence = sentences.FirstOrDefault(candidate => candidate.Content.Contains((string)item["text"], StringComparison.OrdinalIgnoreCase));
         var sentiment = TextRules.SentimentOf(sentence?.Content ?? string.Empty);
         if (request.Query[feature + ".sentiment"] == "true")
         {
