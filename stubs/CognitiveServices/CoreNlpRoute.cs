@@ -18,7 +18,7 @@ public static class CoreNlpRoute
             var text = await new StreamReader(request.Body, Encoding.UTF8).ReadToEndAsync();
             var tokens = TextRules.Tokens(text);
             var position = tokens.Select((token, index) => (token.Begin, index)).ToDictionary(pair => pair.Begin, pair => pair.index);
-            var entityWords = TextRules.EntityRuns(tokens).SelectMany(run => Enumerable.Range(run.First, run.Count)).ToHashSet();
+            var entityWords = TextRules.EntityWords(tokens);
 
             var sentences = TextRules.Sentences(text).Select((sentence, index) =>
             {

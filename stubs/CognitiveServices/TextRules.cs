@@ -156,6 +156,12 @@ public static class TextRules
         return runs;
     }
 
+    /// <summary>
+    /// The indexes of the tokens that stand in an entity run.
+    /// </summary>
+    public static HashSet<int> EntityWords(List<Token> tokens) =>
+        EntityRuns(tokens).SelectMany(run => Enumerable.Range(run.First, run.Count)).ToHashSet();
+
     private static bool IsEntityWord(Token token) => token.IsWord && char.IsUpper(token.Word[0]) && !InWordList(token.Word);
 
     /// <summary>
@@ -180,7 +186,7 @@ public static class TextRules
     public static List<Keyword> Keywords(string text)
     {
         var tokens = Tokens(text);
-        var entityTokens = EntityRuns(tokens).SelectMany(run => Enumerable.Range(run.First, run.Count)).ToHashSet();
+        var entityTokens = EntityWords(tokens);
         var counts = Entities(text).Select(entity => (Text: entity.Name, Count: entity.Offsets.Count)).ToList();
         counts.AddRange(tokens.Where((token, index) => token.IsWord && !entityTokens.Contains(index) && token.Word.Count(char.IsLetter) >= 4 && !InWordList(token.Word))
             .GroupBy(token => token.Word, StringComparer.OrdinalIgnoreCase)
