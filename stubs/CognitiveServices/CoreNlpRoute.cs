@@ -1,5 +1,6 @@
 // Stand-in: the Stanford CoreNLP server's annotate route, answered by TextRules for the requested
 // annotators. Not a real CoreNLP server.
+using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
 
@@ -16,6 +17,11 @@ public static class CoreNlpRoute
             var properties = JsonNode.Parse((string)request.Query["properties"] ?? "{}");
             var annotators = ((string)properties["annotators"] ?? string.Empty).Split(',');
             var text = await new StreamReader(request.Body, Encoding.UTF8).ReadToEndAsync();
+            // As the real server does, a form-labelled body is decoded once as a form value is.
+            if (request.ContentType?.StartsWith("application/x-www-form-urlencoded", StringComparison.OrdinalIgnoreCase) == true)
+            {
+                text = WebUtility.UrlDecode(text);
+            }
             var tokens = TextRules.Tokens(text);
             var position = tokens.Select((token, index) => (token.Begin, index)).ToDictionary(pair => pair.Begin, pair => pair.index);
             var entityWords = TextRules.EntityWords(tokens);
