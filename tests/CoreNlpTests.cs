@@ -15,8 +15,8 @@ namespace TextAnalysis.Tests
             _standIn = standIn;
         }
 
-        private StanfordCoreNlpResult Analyze(StanfordCoreNlpAnalysisTypes types) =>
-            (StanfordCoreNlpResult)Engine.StanfordCoreNlp.GetEngine().Analyze("Anna visited the museums of Berlin in 2019. The trip was great!", new Options
+        private StanfordCoreNlpResult Analyze(StanfordCoreNlpAnalysisTypes types, string text = "Anna visited the museums of Berlin in 2019. The trip was great!") =>
+            (StanfordCoreNlpResult)Engine.StanfordCoreNlp.GetEngine().Analyze(text, new Options
             {
                 AnalysisType = types,
                 TextLanguage = "en",
@@ -49,6 +49,9 @@ namespace TextAnalysis.Tests
             Assert.Equal("(4 The trip was great !)", second.Sentiment.SentimentTree);
             Assert.Equal(Tuple.Create("Anna", "visited", "the museums of Berlin in 2019"), first.OpenIE.Single());
             Assert.Equal(Tuple.Create("The", "trip", "was great"), second.OpenIE.Single());
+
+            var plusAndPercent = Analyze(StanfordCoreNlpAnalysisTypes.None, "C++ is 10%25 faster.").Sentences.Single();
+            Assert.Equal(new[] { "C", "+", "+", "is", "10", "%", "25", "faster", "." }, plusAndPercent.Tokens.Select(token => token.OriginalText));
         }
 
         [Fact]

@@ -19,8 +19,8 @@ namespace TextAnalysis.Tests
             _standIn = standIn;
         }
 
-        private GoogleResult Analyze(string text, GoogleAnalysisTypes types, string key = "key") =>
-            (GoogleResult)Engine.Google.GetEngine().Analyze(text, new Options { AnalysisType = types, Key = key, BaseServiceUrl = _standIn.Url });
+        private GoogleResult Analyze(string text, GoogleAnalysisTypes types, string key = "key", string path = "") =>
+            (GoogleResult)Engine.Google.GetEngine().Analyze(text, new Options { AnalysisType = types, Key = key, BaseServiceUrl = _standIn.Url + path });
 
         [Fact]
         public void AnalysisGivesLanguageSentimentSentencesAndEntities()
@@ -60,6 +60,14 @@ namespace TextAnalysis.Tests
 
             Assert.Equal("The request is missing a valid API key.", result.Error);
             Assert.Null(result.Language);
+        }
+
+        [Fact]
+        public void AReplyThatIsNoServiceReplyIsReportedInError()
+        {
+            var result = Analyze("Some text.", GoogleAnalysisTypes.Language, path: "/nowhere/");
+
+            Assert.Equal("Could not parse the response of the service: ", result.Error);
         }
 
         [Fact]

@@ -15,11 +15,11 @@ namespace TextAnalysis.Tests
             _standIn = standIn;
         }
 
-        private MicrosoftResult Analyze(string text) =>
+        private MicrosoftResult Analyze(string text, string key = "key") =>
             (MicrosoftResult)Engine.Microsoft.GetEngine().Analyze(text, new Options
             {
                 AnalysisType = MicrosoftAnalysisTypes.Language | MicrosoftAnalysisTypes.Sentiment | MicrosoftAnalysisTypes.KeyPhrases,
-                Key = "key",
+                Key = key,
                 BaseServiceUrl = _standIn.Url + "/text/analytics/v2.0/"
             });
 
@@ -44,6 +44,15 @@ namespace TextAnalysis.Tests
             Assert.Contains("Document text is empty.", result.Error);
             Assert.Null(result.Language);
             Assert.Null(result.Sentiment);
+        }
+
+        [Fact]
+        public void AReplyWithoutDocumentsIsReportedInError()
+        {
+            var result = Analyze("The good cat.", key: null);
+
+            Assert.Contains("Could not parse the response of the service: ", result.Error);
+            Assert.Null(result.Language);
         }
     }
 }

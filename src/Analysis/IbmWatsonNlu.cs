@@ -197,9 +197,8 @@ namespace UiPath.Cognitive.Text.Analysis {
             } else
                 Emotions = null;
             if (disambiguation != null) {
-                // The subtypes are cast with "as", so a sequence that is not a List<string> turns
-                // into null and the copy loses its subtypes.
-                Disambiguation = new IBMDisambiguation(disambiguation.EntitySubtype as List<string>, disambiguation.Name);
+                // Any sequence of subtypes is copied into a list; null stays null.
+                Disambiguation = new IBMDisambiguation(disambiguation.EntitySubtype?.ToList(), disambiguation.Name);
             } else
                 Disambiguation = null;
 

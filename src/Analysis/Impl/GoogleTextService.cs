@@ -89,6 +89,11 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
                 // Language is copied from any returned body, whichever flags were set.
                 Result.Language = response.Response.Language;
             }
+            else if (response.Error == null)
+            {
+                // A body that is neither a reply nor a service error is reported as it came.
+                AddError(string.Format(Cognitive.Properties.UiPath_Cognitive.ErrorParsingResponse, response.FullResponse));
+            }
         }
 
         #region Request

@@ -137,8 +137,8 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
 
         /// <summary>
         /// Appends the reply to RawResult before parsing, so the raw text is kept even when it
-        /// cannot be read. Any failure while parsing or mapping is traced and swallowed, leaving
-        /// the result partly filled.
+        /// cannot be read. Any failure while parsing or mapping is traced and reported in
+        /// Result.Error, leaving the result partly filled.
         /// </summary>
         void ParseResponse(string jsonResponse, IOptions options)
         {
@@ -157,6 +157,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             catch (Exception ex)
             {
                 Trace.TraceError(UiPath_Cognitive.ErrorParsingResponse, ex.ToString());
+                AddError(string.Format(UiPath_Cognitive.ErrorParsingResponse, ex.Message));
             }
         }
 
@@ -262,7 +263,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             /// <summary>
             /// Copies each requested feature into the result. A requested feature missing from the
             /// JSON leaves its list or sentiment null here, and that throws inside the caller's
-            /// catch.
+            /// catch, which reports it.
             /// </summary>
             public void PutResult(IBMWatsonNluResult result, IOptions options)
             {

@@ -104,8 +104,8 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
 
         /// <summary>
         /// Only status information and language are taken from the reply, and the other fields are
-        /// deserialized but not copied into the result. Parse errors are traced and swallowed after
-        /// the raw text has been stored.
+        /// deserialized but not copied into the result. Parse errors are traced and reported in
+        /// Result.Error after the raw text has been stored.
         /// </summary>
         void ParseResponse(string jsonResponse)
         {
@@ -122,6 +122,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             catch (Exception ex)
             {
                 Trace.TraceError(UiPath_Cognitive.ErrorParsingResponse, ex.ToString());
+                AddError(string.Format(UiPath_Cognitive.ErrorParsingResponse, ex.Message));
             }
         }
 

@@ -208,8 +208,8 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
 
         /// <summary>
         /// The raw JSON is appended before parsing, so it is kept even if parsing fails. Errors
-        /// reported by the service go to Result.Error, while exceptions here (such as an empty
-        /// documents list making FirstOrDefault return null) are only traced.
+        /// reported by the service go to Result.Error, and so do exceptions here (such as an empty
+        /// documents list making FirstOrDefault return null), which are also traced.
         /// </summary>
         private void ParseResponse<T>(string jsonResponse) where T : ResponseDocument
         {
@@ -225,6 +225,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.TraceError(Cognitive.Properties.UiPath_Cognitive.ErrorParsingResponse, ex.ToString());
+                AddError(string.Format(Cognitive.Properties.UiPath_Cognitive.ErrorParsingResponse, ex.Message));
             }
         }
     }

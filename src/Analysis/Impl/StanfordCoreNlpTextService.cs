@@ -105,7 +105,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             // ContentLength is the UTF-8 byte count, not text.Length, because they differ for
             // non-ASCII text ("é" is one char but two bytes). It must be set before
             // GetRequestStream.
-            request.ContentType = "application/x-www-form-urlencoded";
+            request.ContentType = "text/plain; charset=utf-8";
             request.ContentLength = byteData.Length;
             // The request stream is closed here, before GetResponse, so the whole body is sent
             // before the reply is awaited.
@@ -123,7 +123,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
 
         /// <summary>
         /// The raw JSON is appended before deserializing, so it is kept even when parsing fails.
-        /// Parse or mapping failures are only traced and never reach Result.Error.
+        /// Parse or mapping failures are traced and reported in Result.Error.
         /// </summary>
         private void ParseResponse(string jsonResponse, IOptions options)
         {
@@ -138,6 +138,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             catch (Exception e)
             {
                 System.Diagnostics.Trace.TraceError(Cognitive.Properties.UiPath_Cognitive.ErrorParsingResponse, e.ToString());
+                AddError(string.Format(Cognitive.Properties.UiPath_Cognitive.ErrorParsingResponse, e.Message));
             }
         }
 
@@ -145,7 +146,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
 
         /// <summary>
         /// Sentiment and OpenIE parts stay null unless their flag was requested, so consumers must
-        /// null-check them. A null sentences or tokens list throws here, and ParseResponse traces
+        /// null-check them. A null sentences or tokens list throws here, and ParseResponse reports
         /// that exception.
         /// </summary>
         private static List<StanfordCoreNlpSentence> AddSentencesToStanfordCoreNlpSentenceList(List<Sentence> sentences, IOptions options)
@@ -192,7 +193,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
                 {
                     openIeExtraction = new List<Tuple<string, string, string>>();
                     // When OpenIE was requested, a sentence without an "openie" array throws here
-                    // and the whole reply is traced instead of mapped.
+                    // and the whole reply is reported as an error instead of mapped.
                     foreach (var openie in sentence.openie)
                     {
                         Tuple<string, string, string> triplet = new Tuple<string, string, string>(openie.subject, openie.relation, openie.@object);
