@@ -188,7 +188,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             public Document document { get; set; }
         }
         [SuppressMessage("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses")]
-        internal class Sentiment2
+        internal class TargetedSentiment
         {
             public double score { get; set; }
             public string label { get; set; }
@@ -206,7 +206,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
         internal class Keyword
         {
             public string text { get; set; }
-            public Sentiment2 sentiment { get; set; }
+            public TargetedSentiment sentiment { get; set; }
             public double relevance { get; set; }
             public Emotion emotion { get; set; }
         }
@@ -222,7 +222,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
         {
             public string type { get; set; }
             public string text { get; set; }
-            public Sentiment2 sentiment { get; set; }
+            public TargetedSentiment sentiment { get; set; }
             public double relevance { get; set; }
             public Emotion emotion { get; set; }
             public Disambiguation disambiguation { get; set; }

@@ -174,7 +174,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             public string text { get; set; }
         }
         [SuppressMessage("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses")]
-        internal class Keyword
+        internal class SubjectKeyword
         {
             public string text { get; set; }
         }
@@ -182,7 +182,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
         internal class Subject
         {
             public string text { get; set; }
-            public List<Keyword> keywords { get; set; }
+            public List<SubjectKeyword> keywords { get; set; }
         }
         [SuppressMessage("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses")]
         internal class Verb
@@ -198,13 +198,13 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             public Verb verb { get; set; }
         }
         [SuppressMessage("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses")]
-        internal class Entity2
+        internal class ObjectEntity
         {
             public string type { get; set; }
             public string text { get; set; }
         }
         [SuppressMessage("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses")]
-        internal class Keyword2
+        internal class ObjectKeyword
         {
             public string text { get; set; }
         }
@@ -212,8 +212,8 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
         internal class Object
         {
             public string text { get; set; }
-            public List<Entity2> entities { get; set; }
-            public List<Keyword2> keywords { get; set; }
+            public List<ObjectEntity> entities { get; set; }
+            public List<ObjectKeyword> keywords { get; set; }
         }
         [SuppressMessage("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses")]
         internal class Location
@@ -237,7 +237,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             public string confident { get; set; }
         }
         [SuppressMessage("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses")]
-        internal class Keyword3
+        internal class Keyword
         {
             public string relevance { get; set; }
             public string text { get; set; }
@@ -279,7 +279,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             public List<Entity> entities { get; set; }
             public List<Relation> relations { get; set; }
             public List<Taxonomy> taxonomy { get; set; }
-            public List<Keyword3> keywords { get; set; }
+            public List<Keyword> keywords { get; set; }
             public List<object> dates { get; set; }
             public DocEmotions docEmotions { get; set; }
         }
