@@ -247,8 +247,7 @@ namespace UiPath.Cognitive.Text.Analysis {
             // gives a null second item.
             var namedEntities = new List<Tuple<string, string>>();
             foreach (StanfordCoreNlpToken token in Tokens) {
-                Tuple<string, string> tuple = new Tuple<string, string>(token.Word, token.NER);
-                namedEntities.Add(tuple);
+                namedEntities.Add(new Tuple<string, string>(token.Word, token.NER));
             }
             return namedEntities;
         }
@@ -260,8 +259,7 @@ namespace UiPath.Cognitive.Text.Analysis {
             // Pairs follow token order, with one entry per token, duplicates included.
             var lemmas = new List<Tuple<string, string>>();
             foreach (StanfordCoreNlpToken token in Tokens) {
-                Tuple<string, string> tuple = new Tuple<string, string>(token.Word, token.Lemma);
-                lemmas.Add(tuple);
+                lemmas.Add(new Tuple<string, string>(token.Word, token.Lemma));
             }
             return lemmas;
         }
@@ -273,8 +271,7 @@ namespace UiPath.Cognitive.Text.Analysis {
             // Pairs follow token order; a null Tokens list throws.
             var partsOfSpeech = new List<Tuple<string, string>>();
             foreach (StanfordCoreNlpToken token in Tokens) {
-                Tuple<string, string> tuple = new Tuple<string, string>(token.Word, token.POS);
-                partsOfSpeech.Add(tuple);
+                partsOfSpeech.Add(new Tuple<string, string>(token.Word, token.POS));
             }
             return partsOfSpeech;
         }

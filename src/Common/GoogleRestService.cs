@@ -141,7 +141,7 @@ namespace UiPath.Cognitive.Text.Common {
             byte[] data = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(request));
             // The key is URL-encoded so that characters such as '&' or '+' in it cannot break the
             // query string.
-            string serviceKeyParam = string.Format($"?{HttpKeyParam}={WebUtility.UrlEncode(_apiKey)}");
+            string serviceKeyParam = $"?{HttpKeyParam}={WebUtility.UrlEncode(_apiKey)}";
 
             using (var client = new HttpClient()) {
                 client.BaseAddress = new Uri(_baseAddress);

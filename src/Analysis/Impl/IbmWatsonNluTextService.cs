@@ -97,7 +97,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             urlParameters.Add(HttpParamText, WebUtility.UrlEncode(text));
             // If no analysis flag is set, this sends an empty features value. Unlike the other
             // text service, no default feature is substituted.
-            urlParameters.Add(HttpParamFeatures, string.Join(",",  features.ToArray()));
+            urlParameters.Add(HttpParamFeatures, string.Join(",", features));
 
             // Dictionary enumeration order is not guaranteed by contract. The service reads
             // parameters by name, so their order in the query does not matter.
@@ -304,21 +304,10 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             List<IBMEntity> ibmEntitiesList = new List<IBMEntity>(entities.Capacity);
             foreach (var ent in entities)
             {
-                string type = ent.type;
-                string text = ent.text;
-                double score = ent.sentiment.score;
-                string label = ent.sentiment.label;
-                double relevance = ent.relevance;
-                int count = ent.count;
-                // The ?? null has no effect, and the null check on the next line is what makes
-                // emotion optional.
-                Emotion nluEmotion = ent.emotion ?? null;
-                IBMEmotions emotions = nluEmotion != null ? new IBMEmotions(nluEmotion.sadness, nluEmotion.joy, nluEmotion.fear, nluEmotion.disgust, nluEmotion.anger) : null;
-                Disambiguation nluDisambiguation = ent.disambiguation ?? null;
-                IBMDisambiguation disambiguation = nluDisambiguation != null ? new IBMDisambiguation(nluDisambiguation.subtype, nluDisambiguation.name) : null;
+                IBMEmotions emotions = ent.emotion != null ? new IBMEmotions(ent.emotion.sadness, ent.emotion.joy, ent.emotion.fear, ent.emotion.disgust, ent.emotion.anger) : null;
+                IBMDisambiguation disambiguation = ent.disambiguation != null ? new IBMDisambiguation(ent.disambiguation.subtype, ent.disambiguation.name) : null;
 
-                IBMEntity entity = new IBMEntity(type, text, score, label, relevance, emotions, disambiguation, count);
-                ibmEntitiesList.Add(entity);
+                ibmEntitiesList.Add(new IBMEntity(ent.type, ent.text, ent.sentiment.score, ent.sentiment.label, ent.relevance, emotions, disambiguation, ent.count));
             }
 
             return ibmEntitiesList;
@@ -332,15 +321,9 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             List<IBMKeyword> ibmKeywordsList = new List<IBMKeyword>(keywords.Capacity);
             foreach (var kw in keywords)
             {
-                string text = kw.text;
-                double sentimentScore = kw.sentiment.score;
-                string sentimentLabel = kw.sentiment.label;
-                double relevance = kw.relevance;
-                Emotion nluEmotion = kw.emotion ?? null;
-                IBMEmotions emotions = nluEmotion != null ? new IBMEmotions(nluEmotion.sadness, nluEmotion.joy, nluEmotion.fear, nluEmotion.disgust, nluEmotion.anger) : null;
+                IBMEmotions emotions = kw.emotion != null ? new IBMEmotions(kw.emotion.sadness, kw.emotion.joy, kw.emotion.fear, kw.emotion.disgust, kw.emotion.anger) : null;
 
-                IBMKeyword keyword = new IBMKeyword(text, emotions, relevance, sentimentScore, sentimentLabel);
-                ibmKeywordsList.Add(keyword);
+                ibmKeywordsList.Add(new IBMKeyword(kw.text, emotions, kw.relevance, kw.sentiment.score, kw.sentiment.label));
             }
 
             return ibmKeywordsList;

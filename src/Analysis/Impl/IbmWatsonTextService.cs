@@ -81,7 +81,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             Dictionary<string, string> parameters = new Dictionary<string, string>();
             parameters.Add(HttpParamOutputMode, HttpParamValueOutputMode);
             parameters.Add(HttpParamText, text);
-            parameters.Add(HttpParamExtract, string.Join(",", features.ToArray()));
+            parameters.Add(HttpParamExtract, string.Join(",", features));
             // The API key travels as a form field in the POST body, not in the URL.
             parameters.Add(HttpParamKey, options.Key);
 

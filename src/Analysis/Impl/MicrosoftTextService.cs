@@ -166,8 +166,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
                 {
                     // The URI is already absolute, so the BaseAddress set above is not used to
                     // resolve it.
-                    var response = CallEndpoint(client, serviceUrl + LanguagesService, byteData, options.CancelToken);
-                    ParseResponse<LanguageDocument>(response);
+                    ParseResponse<LanguageDocument>(CallEndpoint(client, serviceUrl + LanguagesService, byteData, options.CancelToken));
 
                     // Picks the name with the highest score, and on a tie the first in reply
                     // order. Example: {English 0.9, French 0.1} gives "English".
@@ -180,8 +179,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
 
                 if (options.AnalysisType.HasFlag(MicrosoftAnalysisTypes.Sentiment))
                 {
-                    var response = CallEndpoint(client, serviceUrl + SentimentService, byteData, options.CancelToken);
-                    ParseResponse<SentimentDocument>(response);
+                    ParseResponse<SentimentDocument>(CallEndpoint(client, serviceUrl + SentimentService, byteData, options.CancelToken));
                 }
 
                 if (options.AnalysisType.HasFlag(MicrosoftAnalysisTypes.KeyPhrases))

@@ -44,8 +44,6 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             var annotators = new List<string>();
             var inputProperties = new Dictionary<string, string>();
 
-            var serviceUrl = options.BaseServiceUrl;
-
             //always requested
             annotators.Add(Tokenize);
             annotators.Add(Ssplit);
@@ -87,18 +85,17 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             inputProperties.Add(OutputFormat, Json);
             // Example: with only the Sentiment flag set, this value is
             // "tokenize,ssplit,natlog,sentiment".
-            inputProperties.Add(Annotators, string.Join(",", annotators.ToArray()));
+            inputProperties.Add(Annotators, string.Join(",", annotators));
 
             // Example with TextLanguage "en":
             // properties={"outputFormat":"json","annotators":"tokenize,ssplit,natlog"}&pipelineLanguage=en.
             string paramString = Properties + string.Join(",", inputProperties.Select(kvp => $"\"{kvp.Key}\":\"{kvp.Value}\"")) + "}" + PipelineLanguage + options.TextLanguage;
 
-            var uriBuilder = new UriBuilder(serviceUrl);
+            var uriBuilder = new UriBuilder(options.BaseServiceUrl);
             // Setting Query replaces any query string already present in BaseServiceUrl.
             uriBuilder.Query = paramString;
-            var serviceTarget = uriBuilder.Uri;
 
-            WebRequest request = WebRequest.Create(serviceTarget);
+            WebRequest request = WebRequest.Create(uriBuilder.Uri);
             request.Credentials = new NetworkCredential(options.Username, options.Password);
             request.Method = "POST";
             byte[] byteData = Encoding.UTF8.GetBytes(text);
@@ -157,36 +154,17 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
                 StanfordCoreNlpSentiment stanfordSentenceSentiment = null;
                 if (options.AnalysisType.HasFlag(StanfordCoreNlpAnalysisTypes.Sentiment))
                 {
-                    var sentimentValue = sentence.sentimentValue;
-                    var sentiment = sentence.sentiment;
                     // The distribution is copied into a new list, so the result does not share the
                     // DTO's list. A null distribution throws here.
-                    var sentimentDistribution = new List<double>(sentence.sentimentDistribution);
-                    var sentimentTree = sentence.sentimentTree;
-                    stanfordSentenceSentiment = new StanfordCoreNlpSentiment(sentimentValue, sentiment, sentimentDistribution, sentimentTree);
+                    stanfordSentenceSentiment = new StanfordCoreNlpSentiment(sentence.sentimentValue, sentence.sentiment, new List<double>(sentence.sentimentDistribution), sentence.sentimentTree);
                 }
 
                 var tokens = new List<StanfordCoreNlpToken>(sentence.tokens.Capacity);
                 foreach (var token in sentence.tokens)
                 {
-                    var index = token.index;
-                    var word = token.word;
-                    var originalText = token.originalText;
-                    var lemma = token.lemma;
-                    var characterOffsetBegin = token.characterOffsetBegin;
-                    var characterOffsetEnd = token.characterOffsetEnd;
-                    var pos = token.pos;
-                    var ner = token.ner;
-                    var truecase = token.truecase;
-                    var truecaseText = token.truecaseText;
-                    var before = token.before;
-                    var after = token.after;
-                    var stanfordToken = new StanfordCoreNlpToken(index, word, originalText, lemma, characterOffsetBegin, characterOffsetEnd, pos, ner, truecase, truecaseText, before, after);
-                    tokens.Add(stanfordToken);
+                    tokens.Add(new StanfordCoreNlpToken(token.index, token.word, token.originalText, token.lemma, token.characterOffsetBegin, token.characterOffsetEnd,
+                        token.pos, token.ner, token.truecase, token.truecaseText, token.before, token.after));
                 }
-
-                var sentenceIndex = sentence.index;
-                var parse = sentence.parse;
 
                 List<Tuple<string, string, string>> openIeExtraction = null;
                 if (options.AnalysisType.HasFlag(StanfordCoreNlpAnalysisTypes.OpenIE))
@@ -196,13 +174,11 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
                     // and the whole reply is reported as an error instead of mapped.
                     foreach (var openie in sentence.openie)
                     {
-                        Tuple<string, string, string> triplet = new Tuple<string, string, string>(openie.subject, openie.relation, openie.@object);
-                        openIeExtraction.Add(triplet);
+                        openIeExtraction.Add(new Tuple<string, string, string>(openie.subject, openie.relation, openie.@object));
                     }
                 }
 
-                var sentenceObject = new StanfordCoreNlpSentence(sentenceIndex, parse, stanfordSentenceSentiment, openIeExtraction, tokens);
-                stanfordSentences.Add(sentenceObject);
+                stanfordSentences.Add(new StanfordCoreNlpSentence(sentence.index, sentence.parse, stanfordSentenceSentiment, openIeExtraction, tokens));
             }
 
             return stanfordSentences;
