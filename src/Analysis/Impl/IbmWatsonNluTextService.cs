@@ -48,7 +48,7 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
         protected override void Process(string text, IOptions options)
         {
             List<string> features = new List<string>();
-            Dictionary<string, string> entitiesSentiment = new Dictionary<string, string>();
+            Dictionary<string, string> featureOptions = new Dictionary<string, string>();
             Dictionary<string, object> urlParameters = new Dictionary<string, object>();
 
             string baseAddress = options.BaseServiceUrl;
@@ -76,14 +76,14 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             if (options.AnalysisType.HasFlag(IbmWatsonNluAnalysisTypes.Entities))
             {
                 features.Add(ServiceEntities);
-                entitiesSentiment.Add(ServiceEntitiesEmotion, "true");
-                entitiesSentiment.Add(ServiceEntitiesSentiment, "true");
+                featureOptions.Add(ServiceEntitiesEmotion, "true");
+                featureOptions.Add(ServiceEntitiesSentiment, "true");
             }
             if (options.AnalysisType.HasFlag(IbmWatsonNluAnalysisTypes.Keywords))
             {
                 features.Add(ServiceKeywords);
-                entitiesSentiment.Add(ServiceKeywordsEmotion, "true");
-                entitiesSentiment.Add(ServiceKeywordsSentiment, "true");
+                featureOptions.Add(ServiceKeywordsEmotion, "true");
+                featureOptions.Add(ServiceKeywordsSentiment, "true");
             }
             if (options.AnalysisType.HasFlag(IbmWatsonNluAnalysisTypes.Sentiment))
             {
@@ -106,9 +106,9 @@ namespace UiPath.Cognitive.Text.Analysis.Impl
             // Emotion and sentiment switches for entities and keywords go after the joined
             // parameters. They are written as extra query pairs only when at least one of those
             // two features was requested.
-            if (entitiesSentiment.Count > 0)
+            if (featureOptions.Count > 0)
             {
-                urlParametersString = urlParametersString + "&" + String.Join("&", entitiesSentiment.Select(kvp => String.Format("{0}={1}", kvp.Key, kvp.Value)));
+                urlParametersString = urlParametersString + "&" + String.Join("&", featureOptions.Select(kvp => String.Format("{0}={1}", kvp.Key, kvp.Value)));
             }
 
             var builder = new UriBuilder(baseAddress);
