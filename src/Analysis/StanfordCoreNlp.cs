@@ -147,8 +147,9 @@ namespace UiPath.Cognitive.Text.Analysis {
         /// <summary>
         /// Constructor receiving all parameters
         /// </summary>
-        /// <param name="word"></param>
         /// <param name="index"></param>
+        /// <param name="word"></param>
+        /// <param name="originalText"></param>
         /// <param name="lemma"></param>
         /// <param name="characterOffsetBegin"></param>
         /// <param name="characterOffsetEnd"></param>
@@ -156,13 +157,10 @@ namespace UiPath.Cognitive.Text.Analysis {
         /// <param name="ner"></param>
         /// <param name="trueCase"></param>
         /// <param name="trueCaseText"></param>
-        /// <param name="originalText"></param>
         /// <param name="before"></param>
         /// <param name="after"></param>
         public StanfordCoreNlpToken(int index, string word, string originalText, string lemma, int characterOffsetBegin,
             int characterOffsetEnd, string pos, string ner, string trueCase, string trueCaseText, string before, string after) {
-            // Parameter order differs from the documentation comment; index comes first, then word
-            // and original text.
             Index = index;
             Word = word;
             OriginalText = originalText;
