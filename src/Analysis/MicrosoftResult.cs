@@ -1,10 +1,6 @@
-#pragma warning disable CS0419 // Ambiguous reference in cref attribute
-
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using Properties = UiPath.Cognitive.Properties.UiPath_Cognitive;
-
-#pragma warning restore CS0419 // Ambiguous reference in cref attribute
 
 namespace UiPath.Cognitive.Text.Analysis {
     /// <summary>

@@ -1,8 +1,3 @@
-#pragma warning disable CS0419 // Ambiguous reference in cref attribute
-
-
-#pragma warning restore CS0419 // Ambiguous reference in cref attribute
-
 namespace UiPath.Cognitive.Text.Analysis {
     /// <summary>
     /// Encapsulates the results of text analysis using Cognitive services
