@@ -70,7 +70,7 @@ public static class CoreNlpRoute
                     var value = (int)Math.Round(2 + 2 * TextRules.SentimentOf(sentence.Content).Score, MidpointRounding.AwayFromZero);
                     reply["sentimentValue"] = value.ToString();
                     reply["sentiment"] = SentimentNames[value];
-                    reply["sentimentDistribution"] = Enumerable.Range(0, 5).Select(sentimentClass => sentimentClass == value ? 1.0 : 0.0);
+                    reply["sentimentDistribution"] = Enumerable.Range(0, SentimentNames.Length).Select(sentimentClass => sentimentClass == value ? 1.0 : 0.0);
                     reply["sentimentTree"] = "(" + value + " " + string.Join(" ", sentence.Tokens.Select(token => token.Word)) + ")";
                 }
                 if (annotators.Contains("openie"))
